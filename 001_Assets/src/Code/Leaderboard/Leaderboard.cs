@@ -1,0 +1,63 @@
+using System.Collections;
+using System.Collections.Generic;
+
+using UnityEngine;
+
+[System.Serializable]
+public class Leaderboard : MonoBehaviour {
+	
+	[HideInInspector]
+	public List<string> ids = new List<string>();
+	[HideInInspector]
+	public List<string> scores = new List<string>();
+	[HideInInspector]
+	public List<string> names = new List<string>();
+	
+	string webURL = "http://cloud.sample-cloud.example/api/proengine";
+	
+	public virtual IEnumerator GetScores (int limit, List<string> friends, Boo.Lang.ICallable callback) {
+		
+		ids = new List<string>();
+		scores = new List<string>();
+		names = new List<string>();
+		
+		WWWForm form = new WWWForm();	
+		form.AddField("limit", limit);
+		
+		if( !ReferenceEquals(friends,null) ) {
+			foreach(object item in friends) {
+				string friend = (string) item;
+				form.AddField("fbid[]", friend);	
+			}
+		}
+			
+		WWW w = new WWW(webURL + "/getscore", form);
+		yield return w;
+	    if (w.error != null) {
+	        Debug.Log("error: " + w.error);
+		} else {
+			IDictionary result = MiniJSONDecode.Json.Deserialize(w.text) as IDictionary;
+			IList rows = result["data"] as IList;
+			foreach (IDictionary row in rows) {
+				ids.Add((string)row["fbid"]);	
+				names.Add((string)row["name"]);
+				scores.Add((string)row["score"]);
+			}	
+		}
+		callback.Call(new object[0]);
+	}	
+
+	public virtual IEnumerator SubmitScore (string fbid, string name, int score) {
+
+		WWWForm form = new WWWForm();	
+		form.AddField("fbid", fbid);
+		form.AddField("name", name);
+		form.AddField("score", score.ToString());
+			
+		WWW w = new WWW(webURL + "/submitscore", form);
+		yield return w;
+	    if (w.error != null) {
+	        Debug.Log("error: " + w.error);
+		}
+	}
+}
