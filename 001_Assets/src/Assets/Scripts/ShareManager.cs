@@ -33,6 +33,7 @@ public class ShareManager : MonoBehaviour
 	
 	private void Start()
 	{
+		dialogCallback = new DelCaller(DoNothing);
 		FacebookManager.dialogCompletedWithUrlEvent	+= dialogCompletedHandler;
 		FacebookManager.dialogFailedEvent				+= dialogFailedHandler;
 	}

@@ -13,7 +13,7 @@ public class Leaderboard : MonoBehaviour {
 	[HideInInspector]
 	public List<string> names = new List<string>();
 	
-	string webURL = "http://cloud.sample-cloud.example/api/proengine";
+	public string webURL = "http://cloud.sample-cloud.example/api/proengine";
 	
 	public virtual IEnumerator GetScores (int limit, List<string> friends, Boo.Lang.ICallable callback) {
 		
