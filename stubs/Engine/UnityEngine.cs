@@ -49,7 +49,7 @@ namespace UnityEngine {
 
 		public void SetActive(bool value) {
 			active = value;
-			if (value) Host.WakeAll();
+			if (value && !Host.building) Host.WakeAll();
 		}
 
 		public T AddComponent<T>() where T : Component, new() {
