@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -76,7 +75,7 @@ namespace UnityEngine {
 		public string text { get { Finish(); return body; } }
 		public string error { get { Finish(); return failure; } }
 
-		public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
+		public static string EscapeURL(string s) => Uri.EscapeDataString(s).Replace("%20", "+");
 
 		void Finish() {
 			if (done) return;
