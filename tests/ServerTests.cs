@@ -182,4 +182,19 @@ public class ServerTests : Harness {
 		PushManager.CancelAllLocalNotifications();
 		Assert.Contains("[ELAN] cancel notification " + id + "\n[ELAN] cancel all notifications", Output);
 	}
+
+	[Fact]
+	public void AnUnreachableServerEndsGiftsAndScoresInTheirFailureCallbacks() {
+		server.Close();
+		Login();
+		Assert.Equal(new object[] { false, 0 }, Run(done => SocialHelper.SendGift(done, "1002")).args);
+		Assert.Equal(new object[] { false, "request error" }, Run(done => SocialHelper.AcceptGift(done, "1")).args);
+		Leaderboard board = managers.AddComponent<Leaderboard>();
+		board.webURL = url;
+		Callback got = new Callback();
+		board.StartCoroutine(board.GetScores(10, null, got));
+		Host.Run(0.2f);
+		Assert.NotNull(got.args);
+		Assert.Empty(board.ids);
+	}
 }

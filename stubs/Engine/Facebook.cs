@@ -9,11 +9,9 @@ using Prime31;
 using UnityEngine;
 
 namespace Prime31 {
-	public enum HTTPVerb { GET, POST }
+	public enum HTTPVerb { GET }
 
-	public class P31Error {
-		public string message;
-	}
+	public class P31Error { }
 
 	public static class Utils {
 		public static void logObject(object obj) =>
