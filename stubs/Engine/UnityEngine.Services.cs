@@ -15,7 +15,7 @@ namespace UnityEngine {
 		public static int loadedLevel { get; internal set; }
 		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string persistentDataPath { get; internal set; } =
-			Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CoffeeKids");
+			Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "CoffeeKids");
 
 		// takes effect at the end of the frame
 		public static void LoadLevel(string name) => Host.pendingLevel = name;
