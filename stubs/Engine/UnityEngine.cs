@@ -143,7 +143,7 @@ namespace UnityEngine {
 	}
 
 	public static class Random {
-		internal static System.Random random = new System.Random();
+		static readonly System.Random random = new System.Random();
 		public static int Range(int min, int max) => random.Next(min, max);
 		public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
 	}
