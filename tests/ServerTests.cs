@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -60,6 +61,14 @@ public class ServerTests : Harness {
 		Assert.Contains("read permissions: email\n[Facebook] publish permissions: publish_actions", Output);
 		Assert.Matches("Registered succeeded: APID = [0-9a-f-]{36}", Output);
 		Assert.Equal(1, PlayerPrefs.GetInt("PushRegistered"));
+		Callback friends = new Callback();
+		SocialManager.meAndFriendReady = false;
+		SocialManager.GetMeAndFriends(friends);
+		typeof(SocialManager).GetMethod("FriendsHandler", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(managers.GetComponent<SocialManager>(), new object[] { "The Internet connection appears to be offline.", null });
+		Assert.NotNull(friends.args);
+		Assert.True(SocialManager.meAndFriendReady);
+		Assert.Empty(SocialManager.friendIds);
 	}
 
 	[Fact]
@@ -189,6 +198,8 @@ public class ServerTests : Harness {
 		Login();
 		Assert.Equal(new object[] { false, 0 }, Run(done => SocialHelper.SendGift(done, "1002")).args);
 		Assert.Equal(new object[] { false, "request error" }, Run(done => SocialHelper.AcceptGift(done, "1")).args);
+		Assert.NotNull(Run(done => SocialHelper.GetGift(done)).args);
+		Assert.NotNull(Run(done => SocialHelper.GetTopWorld(done, 10)).args);
 		Leaderboard board = managers.AddComponent<Leaderboard>();
 		board.webURL = url;
 		Callback got = new Callback();

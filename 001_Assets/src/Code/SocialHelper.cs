@@ -138,8 +138,8 @@ public class SocialHelper : MonoBehaviour {
 		WWW www = new WWW(url, form);
 		yield return www;
 		
-		IDictionary response = MiniJSONDecode.Json.Deserialize(www.text) as IDictionary;
-		IList data = response["data"] as IList;
+		IDictionary response = MiniJSONDecode.Json.Deserialize(www.text) as IDictionary ?? new Hashtable();
+		IList data = response["data"] as IList ?? new ArrayList();
 		
 		foreach (IDictionary row in data) {
 			RequestInfo request = new RequestInfo();
@@ -171,8 +171,8 @@ public class SocialHelper : MonoBehaviour {
 		WWW www = new WWW(url, form);
 		yield return www;
 		
-		IDictionary response = MiniJSONDecode.Json.Deserialize(www.text) as IDictionary;
-		IList data = response["data"] as IList;
+		IDictionary response = MiniJSONDecode.Json.Deserialize(www.text) as IDictionary ?? new Hashtable();
+		IList data = response["data"] as IList ?? new ArrayList();
 		
 		foreach (IDictionary row in data) {
 			UserInfo user = new UserInfo();
@@ -229,7 +229,7 @@ public class SocialHelper : MonoBehaviour {
 			yield break;
 		}		
 		
-		IDictionary response = MiniJSONDecode.Json.Deserialize(www.text) as IDictionary;
+		IDictionary response = MiniJSONDecode.Json.Deserialize(www.text) as IDictionary ?? new Hashtable();
 		string status = response["status"] as string;
 		string data = response["data"] + string.Empty;
 		
@@ -256,7 +256,7 @@ public class SocialHelper : MonoBehaviour {
 			yield break;
 		}	
 		
-		IDictionary response = MiniJSONDecode.Json.Deserialize(www.text) as IDictionary;
+		IDictionary response = MiniJSONDecode.Json.Deserialize(www.text) as IDictionary ?? new Hashtable();
 		string status = response["status"] as string;
 		IDictionary data = response["data"] as IDictionary;
 		

@@ -171,8 +171,9 @@ public class SocialManager : MonoBehaviour {
 	void FriendsHandler (string error, object data) {
 		friendIds.Clear();
 		friendNames.Clear();
-		IDictionary dict = MiniJSONDecode.Json.Deserialize(data.ToString()) as IDictionary;
-		IList list = dict["data"] as IList;
+		if (error != null) Debug.Log("FriendsHandler:error:" + error);
+		IDictionary dict = MiniJSONDecode.Json.Deserialize(data + string.Empty) as IDictionary ?? new Hashtable();
+		IList list = dict["data"] as IList ?? new ArrayList();
 		foreach (IDictionary item in list) {
 			friendIds.Add(item["id"]);
 			friendNames.Add(item["name"]);
