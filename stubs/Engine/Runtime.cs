@@ -1,7 +1,6 @@
-// Stand-ins for the Boo and UnityScript runtime helpers that the converted scripts call,
+// Stand-ins for the Boo runtime helpers that the scripts call,
 // and for MiniJSONDecode (over System.Text.Json: objects, lists, long or double, strings, bools, null).
 using System;
-using System.Collections;
 using System.Linq;
 using System.Text.Json;
 
@@ -13,25 +12,11 @@ namespace Boo.Lang {
 
 namespace Boo.Lang.Runtime {
 	public static class RuntimeServices {
-		public static string op_Addition(object lhs, object rhs) => string.Concat(lhs, rhs);
-
 		// numbers of different types compare by value
 		public static bool EqualityOperator(object lhs, object rhs) =>
 			IsNumber(lhs) && IsNumber(rhs) ? Convert.ToDouble(lhs) == Convert.ToDouble(rhs) : Equals(lhs, rhs);
 
-		public static object Coerce(object value, Type toType) =>
-			value == null || toType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, toType);
-
 		static bool IsNumber(object o) => o is int || o is long || o is float || o is double || o is short || o is byte || o is decimal;
-	}
-}
-
-namespace UnityScript.Lang {
-	public static class UnityRuntimeServices {
-		public static IEnumerator GetEnumerator(object collection) => ((IEnumerable)collection).GetEnumerator();
-
-		// writes a changed value-type element back into the collection; the scripts change none
-		public static void Update(IEnumerator enumerator, object newValue) { }
 	}
 }
 

@@ -120,18 +120,18 @@ public class DataManager : MonoBehaviour
 		form.AddField("app_secret", app.appSecret);
 		form.AddField("fbid", fbId);
 
-		var w = new WWW(RuntimeServices.op_Addition(app.serverURL, "/storage/load"), form);
+		var w = new WWW(app.serverURL + "/storage/load", form);
 		yield return w;
 		
-		Application.ExternalCall("console.log", RuntimeServices.op_Addition("response to Unity = ", w.text));
+		Application.ExternalCall("console.log", "response to Unity = " + w.text);
 		
 		string data = null;
 		
 		IDictionary result = MiniJSONDecode.Json.Deserialize(w.text) as IDictionary;
 		
-		if (RuntimeServices.EqualityOperator(result[(object)"status"], "succeeded"))
+		if ((result["status"] as string) == "succeeded")
 		{
-			if (RuntimeServices.EqualityOperator(result[(object)"num_rows"], 0))
+			if (RuntimeServices.EqualityOperator(result["num_rows"], 0))
 			{
 				data = ReadProfile("playerprofile.xml");
 				
@@ -140,11 +140,8 @@ public class DataManager : MonoBehaviour
 			}
 			else
 			{
-				IList rows = result[(object)"data"] as IList;
-				object row = rows[0];
-				if (!(row is string))
-					row = RuntimeServices.Coerce(row, typeof(string));
-				data = (string)row;
+				IList rows = result["data"] as IList;
+				data = (string)rows[0];
 				
 				player.Init(data);					// from cloud
 			}
@@ -161,12 +158,12 @@ public class DataManager : MonoBehaviour
 		form.AddField("fbid",       fbId);
 		form.AddField("profiles[]", player.GetXML());
 		
-		var w = new WWW(RuntimeServices.op_Addition(app.serverURL, "/storage/save"), form);
+		var w = new WWW(app.serverURL + "/storage/save", form);
 		yield return w;
 		
 		IDictionary result = MiniJSONDecode.Json.Deserialize(w.text) as IDictionary;
 		
-		if (RuntimeServices.EqualityOperator(result[(object)"status"], "succeeded"))
+		if ((result["status"] as string) == "succeeded")
 		{
 		}
 	}
@@ -178,7 +175,7 @@ public class DataManager : MonoBehaviour
 		form.AddField("app_secret", app.appSecret);
 		form.AddField("fbid",       fbId);
 		
-		var w = new WWW(RuntimeServices.op_Addition(app.serverURL, "/storage/remove"), form);
+		var w = new WWW(app.serverURL + "/storage/remove", form);
 		yield return w;
 		
 		StartCoroutine(SaveToCloud());
@@ -198,7 +195,7 @@ public class DataManager : MonoBehaviour
 		else
 		{
 			string filename = fileName.Substring(0, fileName.LastIndexOf("."));
-			var textAsset = Resources.Load(RuntimeServices.op_Addition("Template/", filename)) as TextAsset;
+			var textAsset = Resources.Load("Template/" + filename) as TextAsset;
 			data = textAsset.text;
 		}
 		
@@ -209,7 +206,7 @@ public class DataManager : MonoBehaviour
 	{
 		// from resource
 		string filename = fileName.Substring(0, fileName.LastIndexOf("."));
-		var textAsset = Resources.Load(RuntimeServices.op_Addition("Config/", filename)) as TextAsset;
+		var textAsset = Resources.Load("Config/" + filename) as TextAsset;
 		
 		return textAsset.text;
 	}

@@ -2,7 +2,6 @@ using System;
 using Boo.Lang;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using RuntimeServices = Boo.Lang.Runtime.RuntimeServices;
 
 [Serializable]
 public class IAPManager : MonoBehaviour
@@ -86,7 +85,7 @@ public class IAPManager : MonoBehaviour
 	
 	private void UpdatePointEvent(int point)
 	{
-		if(RuntimeServices.EqualityOperator(callbackGetPoint, null) == false)
+		if(callbackGetPoint != null)
 		{
 			callbackGetPoint.Call(new object[] { point });
 		}

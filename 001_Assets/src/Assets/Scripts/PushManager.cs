@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -40,11 +39,10 @@ public class PushManager : MonoBehaviour
 	
 	public static void Register()
 	{
-		AndroidJavaClass obj = null;
 		AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
 		
-		obj = new AndroidJavaClass("th.co.dralano.push.MainActivity");
+		AndroidJavaClass obj = new AndroidJavaClass("th.co.dralano.push.MainActivity");
 		obj.SetStatic<string>("gameObjectName", instance.gameObject.name);
 		obj.CallStatic("enablePush", activity);
 	}
@@ -67,13 +65,11 @@ public class PushManager : MonoBehaviour
 
 	void OnRegistered(string _apid)
 	{
-		var self = this;
-		
 		Debug.Log("Urban Airship Registered succeeded: APID = " + _apid);
 		PushManager.apid = _apid;
 		
 		// send APID to our server
-		StartCoroutine(self.SubmitDevice());
+		StartCoroutine(SubmitDevice());
 	}
 
 	private IEnumerator SubmitDevice()
@@ -85,16 +81,14 @@ public class PushManager : MonoBehaviour
 		form.AddField("os", "android");
 		form.AddField("apid", apid);
 
-		string url = null;
-		url = DataManager.app.serverURL;
-		url = RuntimeServices.op_Addition(url, "/usage/add");
+		string url = DataManager.app.serverURL + "/usage/add";
 		
 		WWW www = new WWW(url, form);
 		yield return www;
 		
 		IDictionary result = MiniJSONDecode.Json.Deserialize(www.text) as IDictionary;
-		Debug.Log (result[(object)"status"]);
-		if (RuntimeServices.EqualityOperator(result[(object)"status"], "succeeded"))
+		Debug.Log (result["status"]);
+		if ((result["status"] as string) == "succeeded")
 		{
 			PlayerPrefs.SetInt("PushRegistered", 1);
 		}

@@ -2,13 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Boo.Lang;
-using Boo.Lang.Runtime;
 using Prime31;
 using UnityEngine;
-using UnityScript.Lang;
 using Application = UnityEngine.Application;
 using Debug = UnityEngine.Debug;
-using RuntimeServices = Boo.Lang.Runtime.RuntimeServices;
 
 [Serializable]
 public class ShareManager : MonoBehaviour
@@ -58,7 +55,7 @@ public class ShareManager : MonoBehaviour
 		ShareObject obj = instance.GetShareObject("recommend");
 		
 		string url = WWW.EscapeURL(obj.Description);
-		Application.OpenURL(RuntimeServices.op_Addition("https://twitter.com/share?text=", url));
+		Application.OpenURL("https://twitter.com/share?text=" + url);
 	}
 
 	public static void PostScore(int score, ICallable callback)
@@ -93,14 +90,8 @@ public class ShareManager : MonoBehaviour
 
 	public static bool isAchievementUnlocked(string id)
 	{
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(DataManager.player.achievements);
-		while (enumerator.MoveNext())
+		foreach (string achievement in DataManager.player.achievements)
 		{
-			string achievement = default(string);
-			object current = enumerator.Current;
-			if (!(current is string)) current = RuntimeServices.Coerce(current, typeof (string));
-			achievement = (string)current;
-			
 			if(achievement == id)
 			{
 				return true;
@@ -135,14 +126,9 @@ public class ShareManager : MonoBehaviour
 		// replace msg-body with custom data
 		if (data != null)
 		{
-			IEnumerator entries = UnityRuntimeServices.GetEnumerator(data);
-			while (entries.MoveNext())
+			foreach (DictionaryEntry entry in data)
 			{
-				DictionaryEntry entry = (DictionaryEntry)entries.Current;
-				object key = entry.Key;
-				if (!(key is string)) key = RuntimeServices.Coerce(key, typeof (string));
-				msg = msg.Replace((string) key,	RuntimeServices.op_Addition(entry.Value, string.Empty));
-				UnityRuntimeServices.Update(entries, entry);
+				msg = msg.Replace(entry.Key.ToString(), entry.Value + string.Empty);
 			}
 		}
 		
@@ -203,17 +189,8 @@ public class ShareManager : MonoBehaviour
 	
 	private ShareObject GetShareObject(string id)
 	{
-		var o = DataManager.share;
-		
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(o.objects);
-		while (enumerator.MoveNext())
+		foreach (ShareObject shareObj in DataManager.share.objects)
 		{
-			ShareObject shareObj = default(ShareObject);
-			
-			object current = enumerator.Current;
-			if (!(current is ShareObject)) current = RuntimeServices.Coerce(current, typeof (ShareObject));
-			shareObj = (ShareObject)current;
-			
 			if(shareObj.ID == id)
 			{
 				return shareObj;
