@@ -106,9 +106,7 @@ public class SocialHelper : MonoBehaviour {
 		form.AddField("fbid", SocialManager.meId);
 		form.AddField("amount", score);	
 			
-		string url = null;
-		url = DataManager.app.serverURL;
-		url += "/leaderboard/submit";
+		string url = DataManager.app.serverURL + "/leaderboard/submit";
 		
 		WWW www = new WWW(url, form);
 		
@@ -131,9 +129,7 @@ public class SocialHelper : MonoBehaviour {
 		form.AddField("app_secret", DataManager.app.appSecret);
 		form.AddField("fbid", SocialManager.meId);
 			
-		string url = null;
-		url = DataManager.app.serverURL;
-		url += api;
+		string url = DataManager.app.serverURL + api;
 		
 		WWW www = new WWW(url, form);
 		yield return www;
@@ -164,9 +160,7 @@ public class SocialHelper : MonoBehaviour {
 				form.AddField("friends[]", friendId);	
 			}
 		}			
-		string url = null;
-		url = DataManager.app.serverURL;
-		url += api;
+		string url = DataManager.app.serverURL + api;
 		
 		WWW www = new WWW(url, form);
 		yield return www;
@@ -197,9 +191,7 @@ public class SocialHelper : MonoBehaviour {
 		form.AddField("app_secret", DataManager.app.appSecret);
 		form.AddField("fbid", SocialManager.meId);
 					
-		string url = null;
-		url = DataManager.app.serverURL;
-		url += "/user/add";
+		string url = DataManager.app.serverURL + "/user/add";
 		
 		WWW www = new WWW(url, form);
 		yield return www;
@@ -216,9 +208,7 @@ public class SocialHelper : MonoBehaviour {
 		form.AddField("id", id);
 		form.AddField("push", "Y");
 	
-		string url = null;
-		url = DataManager.app.serverURL;
-		url += api;
+		string url = DataManager.app.serverURL + api;
 		
 		WWW www = new WWW(url, form);
 		yield return www;
@@ -244,9 +234,7 @@ public class SocialHelper : MonoBehaviour {
 		form.AddField("app_secret", DataManager.app.appSecret);
 		form.AddField("id", id);
 		
-		string url = null;
-		url = DataManager.app.serverURL;
-		url += api;
+		string url = DataManager.app.serverURL + api;
 		
 		WWW www = new WWW(url, form);
 		yield return www;
@@ -273,8 +261,7 @@ public class SocialHelper : MonoBehaviour {
 	}
 	
 	string GetRecommendText () {
-		foreach (object item in DataManager.share.objects) {
-			ShareObject share = item as ShareObject;
+		foreach (ShareObject share in DataManager.share.objects) {
 			if (share.ID == "recommend") return share.Description;
 		}
 		return string.Empty;

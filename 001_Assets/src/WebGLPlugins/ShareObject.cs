@@ -11,7 +11,4 @@ public class ShareObject
 	public string Name;
 	public string Caption;
 	public string Description;
-	public ShareObject()
-	{
-	}
 }

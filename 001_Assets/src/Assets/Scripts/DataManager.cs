@@ -96,9 +96,7 @@ public class DataManager : MonoBehaviour
 			Directory.CreateDirectory(instance.dataPath);
 		}
 		
-		StreamWriter sw = null;
-		
-		sw = new StreamWriter(Path.Combine(instance.dataPath, "playerprofile.xml"));
+		StreamWriter sw = new StreamWriter(Path.Combine(instance.dataPath, "playerprofile.xml"));
 		sw.Write(player.GetXML());
 		sw.Close();
 	}

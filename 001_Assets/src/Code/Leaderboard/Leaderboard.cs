@@ -24,9 +24,8 @@ public class Leaderboard : MonoBehaviour {
 		WWWForm form = new WWWForm();	
 		form.AddField("limit", limit);
 		
-		if( !ReferenceEquals(friends,null) ) {
-			foreach(object item in friends) {
-				string friend = (string) item;
+		if( friends != null ) {
+			foreach(string friend in friends) {
 				form.AddField("fbid[]", friend);	
 			}
 		}

@@ -61,7 +61,7 @@ public class RateThis : MonoBehaviour {
 
 		int Xpos= (Screen.width/2)-(Width/2);
 		int Ypos= (Screen.height/2)-(Height/2);
-		int nBlocks = (int)(Height/10);
+		int nBlocks = Height/10;
 		
 		GUI.DrawTexture(new Rect(Xpos, Ypos, Width, Height), DialogboxTex);
 
