@@ -6,8 +6,8 @@ public class MainMenu : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		
-		GameObject BlueFlyObj = GameObject.Find ("Ad");
-		BlueFlyObj.SendMessage ("ShowFullScreen");
+		GameObject adObj = GameObject.Find ("Ad");
+		adObj.SendMessage ("ShowFullScreen");
 
 		GameObject bgm = GameObject.Find ("BGM");
 		music = bgm.GetComponent<AudioController> ();

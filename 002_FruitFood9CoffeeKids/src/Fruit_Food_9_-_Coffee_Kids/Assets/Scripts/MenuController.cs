@@ -57,8 +57,8 @@ public class MenuController : MonoBehaviour {
 	}
 
 	void ShareScore () {
-		QueueController score = GetComponent<QueueController> ();	
+		QueueController queue = GetComponent<QueueController> ();	
 		GameObject Helper = GameObject.Find ("Helper");
-		Helper.SendMessage ("PostScore", score.score);
+		Helper.SendMessage ("PostScore", queue.score);
 	}
 }

@@ -35,8 +35,8 @@ public class Timer : MonoBehaviour {
 			isShowResult = true;
 			panelDrinkOrder.SetActive(!isShowResult);
 			panelResult.SetActive(isShowResult);
-			QueueController score = GetComponent<QueueController>();
-			scoreResultLabel.text = score.score+ "";
+			QueueController queue = GetComponent<QueueController>();
+			scoreResultLabel.text = queue.score+ "";
 
 			GameObject panelBonus = GameObject.Find("PanelBonus");
 			panelBonus.SetActive(false);
